@@ -23,9 +23,7 @@ namespace Modes
     {
         public static event EventHandler OnClose;
 
-        /// <summary>
-        /// The two flags belong to the real library; the stand-in does not read them.
-        /// </summary>
+        // The two flags belong to the real library; the stand-in does not read them.
         public static void Initialize(string serviceHost, bool flag1, bool flag2)
         {
             if (string.IsNullOrEmpty(serviceHost))
@@ -37,7 +35,7 @@ namespace Modes
             Initialize(serviceHost, flag1, flag2);
 
             string held;
-            if (userName == null || !ModesServer.Instance.Users.TryGetValue(userName, out held) || held != password)
+            if (!ModesServer.Instance.Users.TryGetValue(userName, out held) || held != password)
                 throw new UnauthorizedAccessException("Wrong user name or password");
         }
 

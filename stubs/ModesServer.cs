@@ -1,5 +1,5 @@
-// Stand-in for the Modes server: holds in memory what the caller puts in and answers the
-// Modes API calls from it; Publish raises the server event that takes the argument's type.
+// Stand-in for the Modes client library and its server: the server holds in memory what the
+// caller puts in and answers the Modes API calls from it; Publish raises the event of that type.
 using System;
 using System.Collections.Generic;
 using System.Linq;

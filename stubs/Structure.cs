@@ -1,5 +1,5 @@
-// Stand-in for the Modes client library: time slices, gen objects and their parameters,
-// whose point values are computed from the entries the caller puts in.
+// Stand-in for the Modes client library and its server: time slices, gen objects and their
+// parameters, whose point values are computed from the entries the caller puts in.
 using System;
 using System.Collections.Generic;
 using System.Linq;

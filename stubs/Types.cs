@@ -1,5 +1,5 @@
-// Stand-in for the Modes client library: the layer, plan, maket 53500 and event types
-// that the server of stubs/ holds and hands out.
+// Stand-in for the Modes client library and its server: the layer, plan, maket 53500 and
+// event types that the server of stubs/ holds and hands out.
 using System;
 using System.Collections.Generic;
 
