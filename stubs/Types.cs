@@ -53,7 +53,6 @@ namespace Modes.Common
 {
     public interface IMaketHeader
     {
-        Guid Uid { get; }
         DateTime Date { get; }
     }
 
@@ -65,7 +64,6 @@ namespace Modes.Common
 
     public interface IMaketEquipment
     {
-        Guid Mrid { get; }
         string Name { get; }
     }
 
