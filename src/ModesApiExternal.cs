@@ -94,7 +94,7 @@ namespace ModesApiExternal
         /// <returns></returns> 
         private int? GetFirstStationLayer(IGenObject iGenObject, int startLayerOffset, IList<ModesLayer> listLayers)
         {
-            int? offset = null;
+            int? layerIndex = null;
 
             for (int index = listLayers.Count - 1; index >= 0; index--)
             {
@@ -109,22 +109,22 @@ namespace ModesApiExternal
                             var pointInfo = param.GetPointInfo(pointNum, ValueSource.VALUE_SOURCE_REAL, layerOffset);
                             if (pointInfo.IsRealPoint && pointInfo.LayerOffset == layerOffset && pointInfo.PointSource == ValueSource.VALUE_SOURCE_REAL)
                             {
-                                offset = index;
+                                layerIndex = index;
                                 break;
                             }
                         }
 
-                        if (offset.HasValue)
+                        if (layerIndex.HasValue)
                             break;
                     }
 
-                    if (offset.HasValue)
+                    if (layerIndex.HasValue)
                         break;
                 }
             }
 
-            if (offset.HasValue)
-                return listLayers[offset.Value].OffsetLocal;
+            if (layerIndex.HasValue)
+                return listLayers[layerIndex.Value].OffsetLocal;
             else
                 return null;
 
